@@ -258,11 +258,11 @@ namespace NorveRia.App.Pages
                 // domain with a fixed "/captured" path.
                 var pageUrl = _web.Source is UrlWebViewSource u ? u.Url : $"https://{Domain}/captured";
                 await _api.CaptureAsync(new(
-                    WishlistId: wl, StoreId: store, SourceUrl: pageUrl,
+                    WishlistId: wl, StoreId: store, Url: pageUrl,
                     Title: extracted.Title, Brand: extracted.Brand, Model: null,
                     Ean: extracted.Ean, Sku: extracted.Sku, ImageUrl: extracted.ImageUrl,
                     Price: extracted.Price, Currency: extracted.Currency,
-                    RawExtractedJson: extracted.Confidence < 0.6 ? html : null,
+                    RawHtml: extracted.Confidence < 0.6 ? html : null,
                     ExtractorUsed: extracted.ExtractorUsed));
                 _status.Text = $"Captured via {extracted.ExtractorUsed}";
                 // Navigation to the wishlist waits until the alert is dismissed.

@@ -291,6 +291,12 @@ public static class NorveRiaTheme
         await element.FadeTo(1, 280, Easing.CubicOut);
     }
 
+    public static T WithRow<T>(this T view, int row) where T : BindableObject
+    {
+        Grid.SetRow(view, row);
+        return view;
+    }
+
     public static void ShowError(Label label, string? message)
     {
         // Null, empty or whitespace-only messages hide the label and clear its text, so no stale

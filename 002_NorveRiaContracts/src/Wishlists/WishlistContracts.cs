@@ -1,4 +1,4 @@
-using NorveRia.Contracts.Enums;
+using NorveRia.Contracts;
 
 namespace NorveRia.Contracts.Wishlists;
 
