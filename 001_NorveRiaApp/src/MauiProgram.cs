@@ -29,7 +29,7 @@ public static class MauiProgram
         // 60-second timeout applied to every request.
         builder.Services.AddHttpClient<NorveRiaApiClient>(client =>
         {
-            var baseUrl = "https://wishlist-api.example";
+            var baseUrl = Environment.GetEnvironmentVariable("NORVERIA_API_URL") ?? "https://wishlist-api.example";
             client.BaseAddress = new Uri(baseUrl);
             client.Timeout = TimeSpan.FromSeconds(60);
         });

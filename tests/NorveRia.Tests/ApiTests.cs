@@ -1,0 +1,72 @@
+using System.Net;
+using NorveRia.Contracts.Products;
+using Xunit;
+
+namespace NorveRia.Tests;
+
+[Collection(nameof(AppCollection))]
+public class ApiTests(AppFixture app)
+{
+    private async Task<CaptureProductResponse> CaptureAsync(Guid wishlistId, int store, decimal price, string title = "Kettle", string ean = "")
+    {
+        var stores = await app.Api.GetStoresAsync();
+        return await app.Api.CaptureAsync(new CaptureProductRequest(wishlistId, stores[store].Id, $"https://{stores[store].Domain}/p",
+            title, "Brand", null, ean, null, null, price, "BRL", null, "JsonLd"));
+    }
+
+    [Fact]
+    public async Task ReservationCanBeCancelledOnceByItsReserver()
+    {
+        await app.NewUserAsync("Us");
+        var wishlist = await app.Api.CreateWishlistAsync("Gifts");
+        var item = (await CaptureAsync(wishlist.Id, 0, 10m)).WishlistItemId;
+
+        Assert.Equal("Reserved", (await app.Api.ReserveAsync(item)).ReservationState);
+        await app.Api.CancelReserveAsync(item);
+
+        Assert.Equal("Available", Assert.Single(await app.Api.GetItemsAsync(wishlist.Id)).ReservationState);
+        var again = await Assert.ThrowsAsync<HttpRequestException>(() => app.Api.CancelReserveAsync(item));
+        Assert.Equal(HttpStatusCode.NotFound, again.StatusCode);
+    }
+
+    [Fact]
+    public async Task SignInAndSignUpRefuseWrongPasswordAndTakenEmail()
+    {
+        var email = await app.NewUserAsync();
+
+        var wrong = await Assert.ThrowsAsync<HttpRequestException>(() => app.Api.LoginAsync(email, "nope"));
+        Assert.Equal(HttpStatusCode.Unauthorized, wrong.StatusCode);
+        var taken = await Assert.ThrowsAsync<HttpRequestException>(() => app.Api.RegisterAsync(email.ToUpperInvariant(), "x", "Other"));
+        Assert.Equal(HttpStatusCode.Conflict, taken.StatusCode);
+    }
+
+    [Fact]
+    public async Task JoiningRefusesAnUnknownCodeAndAThirdMember()
+    {
+        await app.NewUserAsync();
+        var unknown = await Assert.ThrowsAsync<HttpRequestException>(() => app.Api.JoinCoupleAsync("NO-SUCH-CODE"));
+        Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
+
+        var code = (await app.Api.CreateCoupleAsync("Pair")).InviteCode;
+        await app.NewUserAsync();
+        Assert.Equal(2, (await app.Api.JoinCoupleAsync(code)).Members.Count);
+        await app.NewUserAsync();
+        var third = await Assert.ThrowsAsync<HttpRequestException>(() => app.Api.JoinCoupleAsync(code));
+        Assert.Equal(HttpStatusCode.Conflict, third.StatusCode);
+    }
+
+    [Fact]
+    public async Task CapturingTheSameEanTwiceUpdatesOneProductsOffer()
+    {
+        await app.NewUserAsync("Us");
+        var wishlist = await app.Api.CreateWishlistAsync("Kitchen");
+        var ean = Guid.NewGuid().ToString("N");
+
+        var first = await CaptureAsync(wishlist.Id, 1, 80m, $"Kettle {ean}", ean);
+        var second = await CaptureAsync(wishlist.Id, 1, 70m, "Kettle, renamed", ean);
+
+        Assert.Equal(first.ProductId, second.ProductId);
+        Assert.Equal(first.OfferId, second.OfferId);
+        Assert.Equal(70m, Assert.Single(await app.Api.GetOffersAsync(first.ProductId)).CurrentPrice);
+    }
+}
