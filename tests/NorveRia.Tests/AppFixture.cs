@@ -1,39 +1,66 @@
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
-using NorveRia.App;
+using NorveRia.App.Pages;
 using NorveRia.App.Services;
+using NorveRia.Device;
 using Xunit;
+using Xunit.Sdk;
 
 namespace NorveRia.Tests;
 
 /// <summary>
-/// The API stand-in on a free loopback port and the one app of this test run, pointed at it.
+/// The API stand-in on a free loopback port, and the one app of this test run on the phone
+/// stand-in, pointed at it.
 /// </summary>
 public sealed class AppFixture : IAsyncLifetime
 {
     private WebApplication _api = null!;
-    public IServiceProvider Services { get; private set; } = null!;
-    public NorveRiaApiClient Api => Services.GetRequiredService<NorveRiaApiClient>();
+    public Phone Phone { get; private set; } = null!;
+    public Page FirstPage { get; private set; } = null!;
+    public string FirstScreen { get; private set; } = "";
+    public NorveRiaApiClient Api => Phone.Services.GetRequiredService<NorveRiaApiClient>();
 
     public async Task InitializeAsync()
     {
         _api = NorveRiaApi.Build(["--urls", "http://127.0.0.1:0"]);
         await _api.StartAsync();
         Environment.SetEnvironmentVariable("NORVERIA_API_URL", _api.Urls.First());
-        Services = MauiProgram.CreateMauiApp().Services;
+        Phone = Phone.Start();
+        FirstPage = Phone.Page;
+        FirstScreen = Phone.Settle();
     }
 
     public async Task DisposeAsync() => await _api.StopAsync();
 
-    public static string NewEmail() => $"{Guid.NewGuid():N}@test.example";
-
     /// <summary>Registers a new user, who is then the signed-in one.</summary>
     public async Task<string> NewUserAsync(string? couple = null)
     {
-        var email = NewEmail();
+        var email = $"{Guid.NewGuid():N}@test.example";
         await Api.RegisterAsync(email, "secret", "Tester");
         if (couple is not null) await Api.CreateCoupleAsync(couple);
         return email;
+    }
+
+    /// <summary>Back to the sign-in page, as after a fresh start.</summary>
+    public async Task SignInPageAsync()
+    {
+        await Shell.Current.GoToAsync("//login");
+        Until<LoginPage>();
+    }
+
+    public void Type(string field, string text) => Phone.Type(Phone.Find(field), text);
+    public void Tap(string text) => Phone.Tap(Phone.Find(text));
+
+    /// <summary>Waits for the current page to be a TPage and for the screen to show every given text.</summary>
+    public string Until<TPage>(params string[] texts)
+    {
+        var screen = "";
+        for (var end = DateTime.UtcNow.AddSeconds(15); DateTime.UtcNow < end; Thread.Sleep(50))
+        {
+            try { screen = Phone.Render(); } catch (InvalidOperationException) { continue; }
+            if (Phone.Page is TPage && texts.All(screen.Contains)) return screen;
+        }
+        throw new XunitException($"Expected {typeof(TPage).Name} showing {string.Join(", ", texts)}; got {Phone.Page.GetType().Name}:\n{screen}");
     }
 }
 
