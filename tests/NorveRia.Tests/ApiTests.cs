@@ -1,5 +1,4 @@
 using System.Net;
-using NorveRia.Contracts.Products;
 using Xunit;
 
 namespace NorveRia.Tests;
@@ -7,19 +6,12 @@ namespace NorveRia.Tests;
 [Collection(nameof(AppCollection))]
 public class ApiTests(AppFixture app)
 {
-    private async Task<CaptureProductResponse> CaptureAsync(Guid wishlistId, int store, decimal price, string title = "Kettle", string ean = "")
-    {
-        var stores = await app.Api.GetStoresAsync();
-        return await app.Api.CaptureAsync(new CaptureProductRequest(wishlistId, stores[store].Id, $"https://{stores[store].Domain}/p",
-            title, "Brand", null, ean, null, null, price, "BRL", null, "JsonLd"));
-    }
-
     [Fact]
     public async Task ReservationCanBeCancelledOnceByItsReserver()
     {
         await app.NewUserAsync("Us");
         var wishlist = await app.Api.CreateWishlistAsync("Gifts");
-        var item = (await CaptureAsync(wishlist.Id, 0, 10m)).WishlistItemId;
+        var item = (await app.CaptureAsync(wishlist.Id, 0, 10m, "Kettle")).WishlistItemId;
 
         Assert.Equal("Reserved", (await app.Api.ReserveAsync(item)).ReservationState);
         await app.Api.CancelReserveAsync(item);
@@ -62,8 +54,8 @@ public class ApiTests(AppFixture app)
         var wishlist = await app.Api.CreateWishlistAsync("Kitchen");
         var ean = Guid.NewGuid().ToString("N");
 
-        var first = await CaptureAsync(wishlist.Id, 1, 80m, $"Kettle {ean}", ean);
-        var second = await CaptureAsync(wishlist.Id, 1, 70m, "Kettle, renamed", ean);
+        var first = await app.CaptureAsync(wishlist.Id, 1, 80m, $"Kettle {ean}", ean);
+        var second = await app.CaptureAsync(wishlist.Id, 1, 70m, "Kettle, renamed", ean);
 
         Assert.Equal(first.ProductId, second.ProductId);
         Assert.Equal(first.OfferId, second.OfferId);

@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using NorveRia.App.Pages;
 using NorveRia.App.Services;
+using NorveRia.Contracts.Products;
 using NorveRia.Device;
 using Xunit;
 using Xunit.Sdk;
@@ -41,6 +42,13 @@ public sealed class AppFixture : IAsyncLifetime
         return email;
     }
 
+    public async Task<CaptureProductResponse> CaptureAsync(Guid wishlistId, int store, decimal price, string title, string ean = "")
+    {
+        var stores = await Api.GetStoresAsync();
+        return await Api.CaptureAsync(new CaptureProductRequest(wishlistId, stores[store].Id, $"https://{stores[store].Domain}/p",
+            title, "Brand", null, ean, null, null, price, "BRL", null, "JsonLd"));
+    }
+
     /// <summary>Back to the sign-in page, as after a fresh start.</summary>
     public async Task SignInPageAsync()
     {
@@ -48,19 +56,50 @@ public sealed class AppFixture : IAsyncLifetime
         Until<LoginPage>();
     }
 
+    public async Task SignInAsync(string email)
+    {
+        await SignInPageAsync();
+        Type("you@email.com", email);
+        Type("Password", "secret");
+        Tap("<Sign in>");
+    }
+
+    /// <summary>A new user with a couple, signed in through the screen, on the home page.</summary>
+    public async Task HomeAsync()
+    {
+        await SignInAsync(await NewUserAsync($"Couple {Guid.NewGuid():N}"));
+        Until<HomePage>();
+    }
+
     public void Type(string field, string text) => Phone.Type(Phone.Find(field), text);
     public void Tap(string text) => Phone.Tap(Phone.Find(text));
+
+    public void Answer(string text)
+    {
+        Until(() => Phone.Prompt is not null, () => "No prompt opened.");
+        Phone.Answer(text);
+    }
+
+    public void UntilAlert(string text) =>
+        Until(() => Phone.Alerts.Contains(text), () => $"No alert \"{text}\" among: {string.Join("; ", Phone.Alerts)}");
 
     /// <summary>Waits for the current page to be a TPage and for the screen to show every given text.</summary>
     public string Until<TPage>(params string[] texts)
     {
         var screen = "";
-        for (var end = DateTime.UtcNow.AddSeconds(15); DateTime.UtcNow < end; Thread.Sleep(50))
+        Until(() =>
         {
-            try { screen = Phone.Render(); } catch (InvalidOperationException) { continue; }
-            if (Phone.Page is TPage && texts.All(screen.Contains)) return screen;
-        }
-        throw new XunitException($"Expected {typeof(TPage).Name} showing {string.Join(", ", texts)}; got {Phone.Page.GetType().Name}:\n{screen}");
+            try { screen = Phone.Render(); } catch (InvalidOperationException) { return false; }
+            return Phone.Page is TPage && texts.All(screen.Contains);
+        }, () => $"Expected {typeof(TPage).Name} showing {string.Join(", ", texts)}; got {Phone.Page.GetType().Name}:\n{screen}");
+        return screen;
+    }
+
+    private static void Until(Func<bool> done, Func<string> failure)
+    {
+        for (var end = DateTime.UtcNow.AddSeconds(15); DateTime.UtcNow < end; Thread.Sleep(50))
+            if (done()) return;
+        throw new XunitException(failure());
     }
 }
 
