@@ -42,6 +42,26 @@ public class ExtractionTests
     }
 
     [Fact]
+    public void PricesWithADecimalPointReadTheSameUnderBrazilianCulture()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("pt-BR");
+        try
+        {
+            Assert.All(new[]
+            {
+                "<script type=\"application/ld+json\">{\"@type\":\"Product\",\"name\":\"Lamp\",\"offers\":{\"price\":\"249.90\"}}</script>",
+                "<meta property=\"og:title\" content=\"Lamp\"><meta property=\"product:price:amount\" content=\"249.90\">",
+                "<div itemtype=\"http://schema.org/Product\"><span itemprop=\"name\">Lamp</span><span itemprop=\"price\">249.90</span></div>",
+            }, html => Assert.Equal(249.90m, ClientExtractorCascade.Extract(html).Price));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public void NothingFoundGivesNoneWithZeroConfidence()
     {
         var product = ClientExtractorCascade.Extract("<html><body><p>no product here</p></body></html>");

@@ -55,7 +55,7 @@ public static class NorveRiaTheme
             CharacterSpacing = -0.5,
         };
 
-    /// <summary>NorveRia wordmark with "Wish" in deep rose.</summary>
+    /// <summary>NorveRia wordmark with "Ria" in deep rose.</summary>
     public static Label BrandMarkAccent(double size = 40) =>
         new()
         {
@@ -66,8 +66,8 @@ public static class NorveRiaTheme
             {
                 Spans =
                 {
-                    new Span { Text = "We", TextColor = Ink, FontFamily = FontDisplay, FontSize = size },
-                    new Span { Text = "Wish", TextColor = RoseDeep, FontFamily = FontDisplay, FontSize = size },
+                    new Span { Text = "Norve", TextColor = Ink, FontFamily = FontDisplay, FontSize = size },
+                    new Span { Text = "Ria", TextColor = RoseDeep, FontFamily = FontDisplay, FontSize = size },
                 },
             },
         };

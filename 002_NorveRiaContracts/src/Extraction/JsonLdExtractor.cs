@@ -133,9 +133,10 @@ public sealed class JsonLdExtractor : IProductExtractor
     {
         if (!el.TryGetProperty(name, out var p)) return null;
         if (p.ValueKind == JsonValueKind.Number && p.TryGetDecimal(out var val)) return val;
-        // String prices are parsed with the current culture, so whether "19,90" or "19.90" parses
-        // depends on it.
-        if (p.ValueKind == JsonValueKind.String && decimal.TryParse(p.GetString(), out var valStr)) return valStr;
+        // String prices are parsed with the invariant culture: schema.org writes "19.90", whatever
+        // the phone's culture.
+        if (p.ValueKind == JsonValueKind.String && decimal.TryParse(p.GetString(), System.Globalization.NumberStyles.Number,
+            System.Globalization.CultureInfo.InvariantCulture, out var valStr)) return valStr;
         return null;
     }
 

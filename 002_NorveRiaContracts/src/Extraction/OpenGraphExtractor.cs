@@ -19,8 +19,10 @@ public sealed class OpenGraphExtractor : IProductExtractor
         }
 
         var priceStr = MetaContent(html, "product:price:amount") ?? MetaContent(html, "og:price:amount");
-        // A null priceStr makes TryParse fail. Parsing uses the current culture.
-        decimal? price = decimal.TryParse(priceStr, out var p) ? p : null;
+        // A null priceStr makes TryParse fail. Parsing uses the invariant culture, as Open Graph
+        // writes prices with a decimal point.
+        decimal? price = decimal.TryParse(priceStr, System.Globalization.NumberStyles.Number,
+            System.Globalization.CultureInfo.InvariantCulture, out var p) ? p : null;
 
         return new ExtractedProduct(
             Title: title,
