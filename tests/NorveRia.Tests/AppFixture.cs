@@ -42,11 +42,11 @@ public sealed class AppFixture : IAsyncLifetime
         return email;
     }
 
-    public async Task<CaptureProductResponse> CaptureAsync(Guid wishlistId, int store, decimal price, string title, string ean = "")
+    public async Task<CaptureProductResponse> CaptureAsync(Guid wishlistId, int store, decimal price, string title)
     {
         var stores = await Api.GetStoresAsync();
         return await Api.CaptureAsync(new CaptureProductRequest(wishlistId, stores[store].Id, $"https://{stores[store].Domain}/p",
-            title, "Brand", null, ean, null, null, price, "BRL", null, "JsonLd"));
+            title, "Brand", null, "", null, null, price, "BRL", null, "JsonLd"));
     }
 
     /// <summary>Back to the sign-in page, as after a fresh start.</summary>
