@@ -112,6 +112,15 @@ public class ScreenTests(AppFixture app)
         app.Tap("Birthday");
         app.Until<WishlistDetailPage>();
         Assert.Equal(wishlist.Id.ToString(), ((WishlistDetailPage)app.Phone.Page).WishlistId);
+
+        // With no couple yet, the API refuses both loading and creating wishlists.
+        await app.SignInAsync(await app.NewUserAsync());
+        app.Until<CoupleOnboardingPage>();
+        await Shell.Current.GoToAsync("wishlists");
+        app.UntilAlert("Couldn’t load wishlists: Response status code does not indicate success: 409 (Conflict).");
+        app.Tap("<New wishlist>");
+        app.Answer("Holidays");
+        app.UntilAlert("Couldn’t create wishlist: Response status code does not indicate success: 409 (Conflict).");
     }
 
     [Fact]
@@ -137,6 +146,9 @@ public class ScreenTests(AppFixture app)
         app.Tap("<Add from store>");
         app.Until<StorePickerPage>("NorveRia Demo Store");
         Assert.Equal(wishlist.Id.ToString(), ((StorePickerPage)app.Phone.Page).WishlistId);
+
+        await Shell.Current.GoToAsync($"wishlist?id={Guid.NewGuid()}");
+        app.UntilAlert("Couldn’t load items: Response status code does not indicate success: 404 (Not Found).");
     }
 
     [Fact]
@@ -149,6 +161,11 @@ public class ScreenTests(AppFixture app)
         var created = Assert.Single(await app.Api.GetWishlistsAsync());
         Assert.Equal("My wishlist", created.Title);
         Assert.Equal(created.Id.ToString(), ((StorePickerPage)app.Phone.Page).WishlistId);
+
+        await app.SignInAsync(await app.NewUserAsync());
+        app.Until<CoupleOnboardingPage>();
+        await Shell.Current.GoToAsync("stores");
+        app.UntilAlert("Couldn’t load stores: Response status code does not indicate success: 409 (Conflict).");
     }
 
     [Fact]
@@ -190,5 +207,8 @@ public class ScreenTests(AppFixture app)
         app.UntilAlert("Couldn’t reserve: Response status code does not indicate success: 409 (Conflict).");
         app.Tap("<Alert below R$ 100>");
         app.UntilAlert("Alert set: We’ll watch for prices under R$ 100.");
+
+        await Shell.Current.GoToAsync($"item?productId={Guid.NewGuid()}");
+        app.UntilAlert("Couldn’t load offers: Response status code does not indicate success: 404 (Not Found).");
     }
 }

@@ -107,14 +107,16 @@ public class ItemDetailPage : ContentPage
         // call.
         if (Guid.TryParse(ProductId, out var pid) && pid != Guid.Empty)
         {
-            var offers = await _api.GetOffersAsync(pid);
-            _offers.ItemsSource = offers;
-            // Unpriced offers are dropped before sorting; among prices 120, 95 and 95 the first 95
-            // in list order wins.
-            var best = offers.Where(o => o.CurrentPrice.HasValue).OrderBy(o => o.CurrentPrice).FirstOrDefault();
-            if (best is not null)
-                _price.Text = $"Best: {best.CurrentPrice} {best.Currency} at {best.StoreName}";
-            else _price.Text = "No priced offers yet.";
+            try {
+                var offers = await _api.GetOffersAsync(pid);
+                _offers.ItemsSource = offers;
+                // Unpriced offers are dropped before sorting; among prices 120, 95 and 95 the first 95
+                // in list order wins.
+                var best = offers.Where(o => o.CurrentPrice.HasValue).OrderBy(o => o.CurrentPrice).FirstOrDefault();
+                if (best is not null)
+                    _price.Text = $"Best: {best.CurrentPrice} {best.Currency} at {best.StoreName}";
+                else _price.Text = "No priced offers yet.";
+            } catch (Exception ex) { await DisplayAlert("Couldn’t load offers", ex.Message, "OK"); }
         }
         else _price.Text = "No product linked yet.";
     }

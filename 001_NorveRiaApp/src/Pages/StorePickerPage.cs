@@ -54,29 +54,36 @@ namespace NorveRia.App.Pages
 
         /// <summary>
         /// Async void because it overrides a lifecycle method; an exception from the API calls here
-        /// is not caught on this page.
+        /// is shown in an alert.
         /// </summary>
         protected override async void OnAppearing()
         {
             base.OnAppearing();
-            // With no wishlist passed in, the first existing wishlist is used, and one is created
-            // when the user has none, so a later capture always has a target id.
-            if (string.IsNullOrEmpty(WishlistId))
+            try
             {
-                var lists = await _api.GetWishlistsAsync();
-                if (lists.Count == 0)
+                // With no wishlist passed in, the first existing wishlist is used, and one is created
+                // when the user has none, so a later capture always has a target id.
+                if (string.IsNullOrEmpty(WishlistId))
                 {
-                    var created = await _api.CreateWishlistAsync("My wishlist");
-                    // The new wishlist is added to the fetched list so that index 0 below is valid
-                    // in both branches.
-                    lists.Add(created);
+                    var lists = await _api.GetWishlistsAsync();
+                    if (lists.Count == 0)
+                    {
+                        var created = await _api.CreateWishlistAsync("My wishlist");
+                        // The new wishlist is added to the fetched list so that index 0 below is valid
+                        // in both branches.
+                        lists.Add(created);
+                    }
+                    WishlistId = lists[0].Id.ToString();
                 }
-                WishlistId = lists[0].Id.ToString();
+
+                var stores = await _api.GetStoresAsync();
+
+                _list.ItemsSource = stores;
             }
-
-            var stores = await _api.GetStoresAsync();
-
-            _list.ItemsSource = stores;
+            catch (Exception ex)
+            {
+                await DisplayAlert("Couldn’t load stores", ex.Message, "OK");
+            }
         }
         private DataTemplate SellerTemplate() => new(() =>
         {
@@ -246,7 +253,7 @@ namespace NorveRia.App.Pages
                 // are trimmed and only the escapes for newline, quote and slash are undone; other
                 // escapes stay literal in the HTML.
                 var html = (js ?? "").Trim('"').Replace("\\n", "\n").Replace("\\\"", "\"").Replace("\\/", "/");
-                var extracted = NorveRia.App.Catalog.Extraction.ClientExtractorCascade.Extract(html, _web.Source?.ToString());
+                var extracted = NorveRia.App.Catalog.Extraction.ClientExtractorCascade.Extract(html, (_web.Source as UrlWebViewSource)?.Url);
                 // Extraction runs before this check, so a missing store or wishlist id is reported
                 // only after the page has been read.
                 if (!Guid.TryParse(StoreId, out var store) || !Guid.TryParse(WishlistId, out var wl))

@@ -81,6 +81,7 @@ public class WishlistDetailPage : ContentPage
         // A missing or malformed id leaves the list as it was, showing the empty view on first
         // load, instead of calling the API.
         if (!Guid.TryParse(WishlistId, out var wid)) return;
-        _items.ItemsSource = await _api.GetItemsAsync(wid);
+        try { _items.ItemsSource = await _api.GetItemsAsync(wid); }
+        catch (Exception ex) { await DisplayAlert("Couldn’t load items", ex.Message, "OK"); }
     }
 }

@@ -91,7 +91,8 @@ public class WishlistsPage : ContentPage
         // calling the API.
         if (string.IsNullOrWhiteSpace(title))
             return;
-        await _api.CreateWishlistAsync(title);
+        try { await _api.CreateWishlistAsync(title); }
+        catch (Exception ex) { await DisplayAlert("Couldn’t create wishlist", ex.Message, "OK"); return; }
         // Reloads from the server after creating rather than inserting locally, so the list
         // matches what the API stored.
         await Reload();
@@ -99,6 +100,7 @@ public class WishlistsPage : ContentPage
 
     private async Task Reload()
     {
-        _list.ItemsSource = await _api.GetWishlistsAsync();
+        try { _list.ItemsSource = await _api.GetWishlistsAsync(); }
+        catch (Exception ex) { await DisplayAlert("Couldn’t load wishlists", ex.Message, "OK"); }
     }
 }

@@ -25,8 +25,8 @@ public static class NorveRiaTheme
     /// <summary>
     /// The last two hex digits are alpha: Ink at roughly 12% opacity, and 20% for LineStrong.
     /// </summary>
-    public static readonly Color Line = Color.FromArgb("#2A1F241F");
-    public static readonly Color LineStrong = Color.FromArgb("#2A1F2433");
+    public static readonly Color Line = Color.FromRgba("#2A1F241F");
+    public static readonly Color LineStrong = Color.FromRgba("#2A1F2433");
 
     public const string FontDisplay = "Fraunces";
     public const string FontSans = "Outfit";
