@@ -14,6 +14,7 @@ public class ExtractionTests
     [InlineData("<title>\n  Red\n   Shoe </title>", "Meta", "Red Shoe", null, "BRL")]
     [InlineData("<div itemscope itemtype=\"https://schema.org/Product\"><span itemprop=\"name\">Kettle</span><meta itemprop=\"price\" content=\"59.00\"><meta itemprop=\"priceCurrency\" content=\"EUR\"></div>", "Microdata", "Kettle", "59.00", "EUR")]
     [InlineData("<body><h1><b>Big</b> Sofa</h1><p>por R$ 1.234,56</p></body>", "Html", "Big Sofa", "1234.56", "BRL")]
+    [InlineData("<body><h1>Lamp</h1><p>R$ 249.90</p></body>", "Html", "Lamp", "249.90", "BRL")]
     public void EachExtractorReadsItsOwnMarkup(string html, string extractor, string title, string? price, string currency)
     {
         var product = ClientExtractorCascade.Extract(html);
@@ -36,6 +37,8 @@ public class ExtractionTests
     {
         // JSON-LD comes before Open Graph, which the same page also carries.
         Assert.Equal("JsonLd", ExtractorCascade.Extract("<meta property=\"og:title\" content=\"OG\"><script type=\"application/ld+json\">{\"@type\":\"Product\",\"name\":\"LD\"}</script>").ExtractorUsed);
+        // Microdata comes before the page's title.
+        Assert.Equal("Microdata", ExtractorCascade.Extract("<title>Shop</title><div itemtype=\"https://schema.org/Product\"><span itemprop=\"name\">Kettle</span></div>").ExtractorUsed);
 
         var chosen = ExtractorCascade.Extract("", null, [new Fixed("Low", "a", 0.39), new Fixed("Untitled", " ", 0.9), new Fixed("Ok", "b", 0.4), new Fixed("Later", "c", 0.9)]);
         Assert.Equal("Ok", chosen.ExtractorUsed);

@@ -5,15 +5,15 @@ namespace NorveRia.Contracts.Extraction;
 public static class ExtractorCascade
 {
     /// <summary>
-    /// Order sets priority because the first qualifying result wins. The shown extractors report
-    /// 0.95, 0.8 and 0.55 in this order.
+    /// Order sets priority because the first qualifying result wins. The extractors report 0.95,
+    /// 0.8, 0.7, 0.55 and 0.45 in this order.
     /// </summary>
     private static readonly IProductExtractor[] DefaultExtractors = 
     {
         new JsonLdExtractor(),
         new OpenGraphExtractor(),
-        new MetaExtractor(),
         new MicrodataExtractor(),
+        new MetaExtractor(),
         new HtmlHeuristicExtractor()
     };
 

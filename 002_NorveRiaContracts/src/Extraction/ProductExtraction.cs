@@ -16,9 +16,9 @@ public sealed class HtmlHeuristicExtractor : IProductExtractor
         if (string.IsNullOrWhiteSpace(name)) return null;
         var priceMatch = Regex.Match(html, @"(?:R\$\s*)(\d{1,3}(?:\.\d{3})*,\d{2}|\d+[.,]\d{2})", RegexOptions.IgnoreCase);
         decimal? price = null;
-        // Dots are dropped as thousand separators, then the comma becomes the decimal point, so
-        // "R$ 1.234,56" parses as 1234.56.
-        if (priceMatch.Success && decimal.TryParse(priceMatch.Groups[1].Value.Replace(".", "").Replace(",", "."),
+        // Dots before three digits are dropped as thousand separators, then the comma becomes the
+        // decimal point, so "R$ 1.234,56" parses as 1234.56 and "R$ 249.90" as 249.90.
+        if (priceMatch.Success && decimal.TryParse(Regex.Replace(priceMatch.Groups[1].Value, @"\.(?=\d{3})", "").Replace(",", "."),
             System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var d)) price = d;
         return new ExtractedProduct(name, null, null, null, price, "BRL", null, null, "Html", 0.45);
     }
