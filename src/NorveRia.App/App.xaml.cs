@@ -1,5 +1,3 @@
-using NorveRia.App.Theme;
-
 namespace NorveRia.App;
 
 public partial class App : Application

@@ -1,6 +1,7 @@
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
+using NorveRia.App.Catalog.Extraction;
 using NorveRia.App.Services;
 using NorveRia.App.Theme;
 using NorveRia.Contracts.Stores;
@@ -76,9 +77,7 @@ namespace NorveRia.App.Pages
                     WishlistId = lists[0].Id.ToString();
                 }
 
-                var stores = await _api.GetStoresAsync();
-
-                _list.ItemsSource = stores;
+                _list.ItemsSource = await _api.GetStoresAsync();
             }
             catch (Exception ex)
             {
@@ -110,10 +109,9 @@ namespace NorveRia.App.Pages
                 {
                     // An empty id still produces the query key, and the capture page then reports
                     // the missing wishlist instead of guessing one.
-                    var wl = string.IsNullOrEmpty(WishlistId) ? "" : WishlistId;
                     // The domain is escaped because it travels inside a query string; the capture
                     // page unescapes it before use.
-                    await Shell.Current.GoToAsync($"capture?storeId={s.Id}&domain={Uri.EscapeDataString(s.Domain)}&wishlistId={wl}");
+                    await Shell.Current.GoToAsync($"capture?storeId={s.Id}&domain={Uri.EscapeDataString(s.Domain)}&wishlistId={WishlistId}");
                 }
             };
             // Binding the parameter to the item itself lets the tap handler receive the StoreDto
@@ -147,7 +145,7 @@ namespace NorveRia.App.Pages
                 FontSize = 12,
                 Margin = new Thickness(16, 0),
                 TextColor = NorveRiaTheme.Muted,
-                HorizontalTextAlignment = Microsoft.Maui.TextAlignment.End
+                HorizontalTextAlignment = TextAlignment.End
             };
 
             var fab = new Button
@@ -166,7 +164,7 @@ namespace NorveRia.App.Pages
                 Shadow = new Shadow
                 {
                     Brush = NorveRiaTheme.Wine,
-                    Offset = new Microsoft.Maui.Graphics.Point(0, 4),
+                    Offset = new Point(0, 4),
                     Radius = 12,
                     Opacity = 0.25f
                 }
@@ -253,7 +251,7 @@ namespace NorveRia.App.Pages
                 // are trimmed and only the escapes for newline, quote and slash are undone; other
                 // escapes stay literal in the HTML.
                 var html = (js ?? "").Trim('"').Replace("\\n", "\n").Replace("\\\"", "\"").Replace("\\/", "/");
-                var extracted = NorveRia.App.Catalog.Extraction.ClientExtractorCascade.Extract(html, (_web.Source as UrlWebViewSource)?.Url);
+                var extracted = ClientExtractorCascade.Extract(html, (_web.Source as UrlWebViewSource)?.Url);
                 // Extraction runs before this check, so a missing store or wishlist id is reported
                 // only after the page has been read.
                 if (!Guid.TryParse(StoreId, out var store) || !Guid.TryParse(WishlistId, out var wl))

@@ -1,6 +1,6 @@
-using NorveRia.App.Pages;
 using NorveRia.App.Services;
 using NorveRia.App.Theme;
+using NorveRia.Contracts.Wishlists;
 
 namespace NorveRia.App.Pages;
 
@@ -21,7 +21,7 @@ public class WishlistsPage : ContentPage
         _list.ItemTemplate = new DataTemplate(() =>
         {
             var title = new Label { FontFamily = "OutfitSemiBold", FontSize = 16, TextColor = NorveRiaTheme.Ink };
-            title.SetBinding(Label.TextProperty, nameof(NorveRia.Contracts.Wishlists.WishlistDto.Title));
+            title.SetBinding(Label.TextProperty, nameof(WishlistDto.Title));
             var sub = NorveRiaTheme.Caption("Tap to open");
             var cardStack = new VerticalStackLayout { Spacing = 4, Children = { title, sub } };
             var border = new Border
@@ -38,7 +38,7 @@ public class WishlistsPage : ContentPage
             tap.Tapped += async (_, e) =>
             {
                 // The pattern check skips navigation when the parameter is not a WishlistDto.
-                if (e.Parameter is NorveRia.Contracts.Wishlists.WishlistDto w)
+                if (e.Parameter is WishlistDto w)
                     await Shell.Current.GoToAsync($"wishlist?id={w.Id}");
             };
             // CommandParameter binds to the item's own binding context (the WishlistDto), so

@@ -42,7 +42,7 @@ public sealed class NorveRiaApiClient
     {
         var response = await _http.PostAsJsonAsync("/auth/register", new RegisterRequest(email, password, name), ct);
         response.EnsureSuccessStatusCode();
-        var result = await response.Content.ReadFromJsonAsync<AuthResponse>(JsonOptions, ct)!;
+        var result = (await response.Content.ReadFromJsonAsync<AuthResponse>(JsonOptions, ct))!;
         // Stores the new tokens so the next ApplyAuth call picks them up. This request itself only
         // carries whatever header was already set.
         _session.SetAuth(result);
@@ -53,7 +53,7 @@ public sealed class NorveRiaApiClient
     {
         var response = await _http.PostAsJsonAsync("/auth/login", new LoginRequest(email, password), ct);
         response.EnsureSuccessStatusCode();
-        var result = await response.Content.ReadFromJsonAsync<AuthResponse>(JsonOptions, ct)!;
+        var result = (await response.Content.ReadFromJsonAsync<AuthResponse>(JsonOptions, ct))!;
         _session.SetAuth(result);
         return result;
     }
@@ -67,7 +67,7 @@ public sealed class NorveRiaApiClient
         if (response.StatusCode == HttpStatusCode.NotFound)
             return null;
         response.EnsureSuccessStatusCode();
-        var couple = await response.Content.ReadFromJsonAsync<CoupleDto>(JsonOptions, ct)!;
+        var couple = (await response.Content.ReadFromJsonAsync<CoupleDto>(JsonOptions, ct))!;
         _session.SetCouple(couple);
         return couple;
     }
@@ -77,7 +77,7 @@ public sealed class NorveRiaApiClient
         ApplyAuth();
         var response = await _http.PostAsJsonAsync("/couples", new CreateCoupleRequest(displayName), ct);
         response.EnsureSuccessStatusCode();
-        var couple = await response.Content.ReadFromJsonAsync<CoupleDto>(JsonOptions, ct)!;
+        var couple = (await response.Content.ReadFromJsonAsync<CoupleDto>(JsonOptions, ct))!;
         _session.SetCouple(couple);
         return couple;
     }
@@ -87,7 +87,7 @@ public sealed class NorveRiaApiClient
         ApplyAuth();
         var response = await _http.PostAsJsonAsync("/couples/join", new JoinCoupleRequest(inviteCode), ct);
         response.EnsureSuccessStatusCode();
-        var couple = await response.Content.ReadFromJsonAsync<CoupleDto>(JsonOptions, ct)!;
+        var couple = (await response.Content.ReadFromJsonAsync<CoupleDto>(JsonOptions, ct))!;
         _session.SetCouple(couple);
         return couple;
     }

@@ -81,7 +81,7 @@ public sealed class JsonLdExtractor : IProductExtractor
             // Only the first offer is read. An empty array yields a default JsonElement whose
             // ValueKind is Undefined, so price stays null.
             var offerObj = offers.ValueKind == JsonValueKind.Array
-                ? (JsonElement?)System.Linq.Enumerable.FirstOrDefault(offers.EnumerateArray())
+                ? (JsonElement?)offers.EnumerateArray().FirstOrDefault()
                 : offers;
 
             if (offerObj != null && offerObj.Value.ValueKind == JsonValueKind.Object)
@@ -155,7 +155,7 @@ public sealed class JsonLdExtractor : IProductExtractor
         if (i.ValueKind == JsonValueKind.Array)
         {
             // Only the first image is used, and only when it is a plain string.
-            var first = System.Linq.Enumerable.FirstOrDefault(i.EnumerateArray());
+            var first = i.EnumerateArray().FirstOrDefault();
             return first.ValueKind == JsonValueKind.String ? first.GetString() : null;
         }
         if (i.ValueKind == JsonValueKind.Object) return GetString(i, "url");

@@ -45,7 +45,7 @@ public sealed class MicrodataExtractor : IProductExtractor
         var title = Prop("name");
         if (string.IsNullOrWhiteSpace(title)) return null;
         decimal? price = decimal.TryParse(Prop("price"), System.Globalization.NumberStyles.Number,
-            System.Globalization.CultureInfo.InvariantCulture, out var p) ? p : (decimal?)null;
+            System.Globalization.CultureInfo.InvariantCulture, out var p) ? p : null;
         return new ExtractedProduct(title, Prop("brand"), Prop("description"), Prop("image"), price,
             Prop("priceCurrency") ?? "BRL", Prop("gtin") ?? Prop("sku"), Prop("sku"), "Microdata", 0.7);
     }

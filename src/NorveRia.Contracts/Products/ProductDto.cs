@@ -1,5 +1,3 @@
-using NorveRia.Contracts.Stores;
-
 namespace NorveRia.Contracts.Products;
 
 /// <summary>

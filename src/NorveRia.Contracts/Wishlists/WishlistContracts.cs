@@ -1,5 +1,3 @@
-using NorveRia.Contracts;
-
 namespace NorveRia.Contracts.Wishlists;
 
 public record CreateWishlistRequest(string Title, string Description);
