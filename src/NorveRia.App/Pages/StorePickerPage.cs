@@ -30,7 +30,7 @@ namespace NorveRia.App.Pages
             _list = new CollectionView
             {
                 EmptyView = NorveRiaTheme.EmptyState("No stores", "Stores appear here once the API lists them."),
-                ItemTemplate = SellerTemplate()
+                ItemTemplate = StoreTemplate()
             };
 
             Content = new Grid
@@ -84,7 +84,7 @@ namespace NorveRia.App.Pages
                 await DisplayAlert("Couldn’t load stores", ex.Message, "OK");
             }
         }
-        private DataTemplate SellerTemplate() => new(() =>
+        private DataTemplate StoreTemplate() => new(() =>
         {
             var name = new Label { FontFamily = "OutfitSemiBold", FontSize = 16, TextColor = NorveRiaTheme.Ink };
             name.SetBinding(Label.TextProperty, "Name");

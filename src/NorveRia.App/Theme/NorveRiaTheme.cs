@@ -123,9 +123,6 @@ public static class NorveRiaTheme
             IsVisible = false,
         };
 
-    /// <summary>
-    /// The font size reuses SpaceMd, so the text is 16.
-    /// </summary>
     public static Entry Field(string placeholder, Keyboard? keyboard = null, bool isPassword = false)
     {
         var e = new Entry
@@ -134,7 +131,7 @@ public static class NorveRiaTheme
             PlaceholderColor = Subtle,
             TextColor = Ink,
             FontFamily = FontSans,
-            FontSize = SpaceMd,
+            FontSize = 16,
             BackgroundColor = Surface,
             IsPassword = isPassword,
             HeightRequest = 52,
@@ -148,7 +145,7 @@ public static class NorveRiaTheme
     public static View FieldBlock(string label, Entry entry) =>
         new VerticalStackLayout
         {
-            Spacing = 6,
+            Spacing = SpaceXs,
             Children =
             {
                 new Label { Text = label, FontFamily = FontSansMedium, FontSize = 13, TextColor = Ink },
@@ -178,7 +175,7 @@ public static class NorveRiaTheme
             BackgroundColor = RoseDeep,
             TextColor = Colors.White,
             FontFamily = FontSansSemiBold,
-            FontSize = SpaceMd,
+            FontSize = 16,
             CornerRadius = (int)RadiusPill,
             HeightRequest = 52,
             Padding = new Thickness(SpaceLg, 12),
@@ -251,7 +248,7 @@ public static class NorveRiaTheme
             Children =
             {
                 new Label { Text = title, FontFamily = FontSansSemiBold, FontSize = 17, TextColor = Ink, HorizontalTextAlignment = TextAlignment.Center },
-                new Label { Text = detail, FontFamily = FontSans, FontSize = Radius, TextColor = Muted, HorizontalTextAlignment = TextAlignment.Center, MaximumWidthRequest = 280 },
+                new Label { Text = detail, FontFamily = FontSans, FontSize = 14, TextColor = Muted, HorizontalTextAlignment = TextAlignment.Center, MaximumWidthRequest = 280 },
             },
         };
 
